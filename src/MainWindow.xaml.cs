@@ -46,6 +46,10 @@ namespace GIF.Client
 
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
+            title.CloseEvent += Title_CloseEvent;
+            title.HideEvent += Title_HideEvent;
+            title.MaxEvent += Title_MaxEvent;
+            title.DoubleClickEvent += Title_DoubleClickEvent;
         }
 
         private void Title_DoubleClickEvent()

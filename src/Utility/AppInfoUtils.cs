@@ -47,7 +47,7 @@ namespace GIF.Client.Utility
         {
             get
             {
-                return Help.LangsHelper.GetResource("ApplicationName");
+                return Common.Core.LanguageHelper.GetValue("ApplicationName");
             }
         }
 

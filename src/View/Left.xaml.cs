@@ -45,6 +45,10 @@ namespace GIF.Client.View
             btnSpeed.Height = 32 * proportion;
             btnSpeed.WidthValue = 27 * proportion;
             btnSpeed.HeightValue = 27 * proportion;
+            btnPen.Width = 32 * proportion;
+            btnPen.Height = 32 * proportion;
+            btnPen.WidthValue = 24 * proportion;
+            btnPen.HeightValue = 24 * proportion;
         }
         private void CustomAdd_Click(object sender, RoutedEventArgs e)
         {

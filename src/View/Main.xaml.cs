@@ -15,7 +15,6 @@ using System.Drawing;
 using Point = System.Windows.Point;
 using System.IO;
 using System.Threading.Tasks;
-using GIF.Client.Models;
 
 namespace GIF.Client.View
 {
@@ -67,6 +66,7 @@ namespace GIF.Client.View
                 // Canvas property returns, so the eraser finds it.
                 polyLine = new Polyline();
                 polyLine.Stroke = App.Locator.GifPen.SelectedBrush;
+                polyLine.StrokeThickness = App.Locator.GifPen.FontSize;
                 LayoutRoot.Children.Add(polyLine);
             }
 

@@ -1,6 +1,4 @@
 using GIF.Client.Utility;
-using Torlavex.AppBase.Pay;
-using SharpVectors.Dom.Css;
 using System.Windows;
 using System.Windows.Controls;
 

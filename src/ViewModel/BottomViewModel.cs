@@ -6,7 +6,6 @@ using GIF.Client.Model;
 using GIF.Client.Utility;
 using GIF.Client.View;
 using HandyControl.Controls;
-using HandyControl.Data;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -38,6 +38,11 @@ namespace GIF.Client.ViewModel
             }
         }
 
+        /// <summary>
+        /// The main window, set by its constructor.
+        /// </summary>
+        public MainWindow ThisWindow { get; set; }
+
         Main getMain;
         public Main GetMain
         {

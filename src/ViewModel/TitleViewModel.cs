@@ -1,0 +1,11 @@
+using GalaSoft.MvvmLight;
+
+namespace GIF.Client.ViewModel
+{
+    /// <summary>
+    /// View model registered for the title bar.
+    /// </summary>
+    public class TitleViewModel : ViewModelBase
+    {
+    }
+}
