@@ -20,7 +20,7 @@ namespace GIF.Client.View
         {
             // Process.Start hands the ms-windows-store URI to the shell to open the review page;
             // Close runs only if that call returns.
-            Process.Start("ms-windows-store://review/?ProductId=YOUR_PRODUCT_ID");
+            Process.Start("ms-windows-store://review/?ProductId=9NPXMQ6GPT18");
             this.Close();
         }
         private void close(object sender, RoutedEventArgs e)
