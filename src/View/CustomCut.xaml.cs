@@ -67,6 +67,7 @@ namespace GIF.Client.View
 
         private void Media_MediaOpened(object sender, MediaOpenedEventArgs e)
         {
+            Maximum = mediaElement.NaturalDuration.Value.TotalSeconds;
             AppleValuesChanges();
         }
 

@@ -36,6 +36,7 @@ namespace GIF.Client.View
             App.Locator.Video.AutoReset = resetEvent;
 
             media = new Unosquare.FFME.MediaElement();
+            customCut.LoadData(media);
             media.Name = "Media";
 
             media.LoadedBehavior = Unosquare.FFME.Common.MediaPlaybackState.Play;

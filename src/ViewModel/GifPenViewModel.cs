@@ -105,6 +105,7 @@ namespace GIF.Client.ViewModel
         public void ClosePen()
         {
             App.Locator.Center.AddPen = false;
+            App.Locator.Left.PenChecked = false;
             App.Locator.Left.CanSpeed = true;
             App.Locator.Left.CanCrop = true;
         }

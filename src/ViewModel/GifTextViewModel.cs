@@ -38,7 +38,7 @@ namespace GIF.Client.ViewModel
             }
         }
 
-        FontFamily fontFamily;
+        FontFamily fontFamily = new FontFamily("Arial");
         public FontFamily FontFamily
         {
             get { return fontFamily; }

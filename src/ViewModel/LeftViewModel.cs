@@ -153,6 +153,7 @@ namespace GIF.Client.ViewModel
                     {
                         // Leaving pen mode also clears any text boxes and enables all other modes.
                         App.Locator.Center.AddPen = false;
+                        PenChecked = false;
                         App.Locator.Center.CanEnabledSpeedRate();
                         // 清空文本
                         App.Locator.GifText.ClearCustomDrag();
