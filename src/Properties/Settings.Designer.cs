@@ -24,5 +24,17 @@ namespace GIF.Client.Properties {
                 this["IsFristTime"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string FirstInstallTime {
+            get {
+                return ((string)(this["FirstInstallTime"]));
+            }
+            set {
+                this["FirstInstallTime"] = value;
+            }
+        }
     }
 }

@@ -108,6 +108,8 @@ namespace GIF.Client.ViewModel
             App.Locator.Left.PenChecked = false;
             App.Locator.Left.CanSpeed = true;
             App.Locator.Left.CanCrop = true;
+            App.Locator.Left.CanText = true;
+            App.Locator.Center.CanEnabledSpeedRate();
         }
 
         private bool isClearPen;
