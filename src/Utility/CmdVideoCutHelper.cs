@@ -26,7 +26,8 @@ namespace GIF.Client.Utility
             // container.
             var extension = Path.GetExtension(file.Extension);
             var fileName = Guid.NewGuid().ToString() + extension;
-            // Set before ffmpeg runs, so the caller gets this path even if the cut fails.
+            // Set before ffmpeg runs; a failed cut throws, so the caller never reads a file that was
+            // not made.
             outFilePath = Path.Combine(folderName, fileName);
             /**
              * 格式：  ffmpeg -ss 02:00 -i in.mp4 -vcodec copy -acodec copy -t 00:10 out.mp4
@@ -68,14 +69,20 @@ namespace GIF.Client.Utility
                 p.Start();
                 p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 p.BeginErrorReadLine();
-                // Blocks until ffmpeg exits. Any failure, including a missing ffmpeg.exe, is
-                // swallowed, so the caller cannot tell.
+                // Blocks until ffmpeg exits. A missing ffmpeg.exe or a failed cut throws to the
+                // caller.
                 p.WaitForExit();    //阻塞至ffmpeg执行完成
+                int exitCode = p.ExitCode;
                 p.Close();
                 p.Dispose();
+                if (exitCode != 0)
+                {
+                    throw new InvalidOperationException("ffmpeg exited with code " + exitCode);
+                }
             }
-            catch
+            catch (Exception ex)
             {
+                throw new InvalidOperationException("ffmpeg could not cut the video: " + param, ex);
             }
         }
 

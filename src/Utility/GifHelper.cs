@@ -25,7 +25,7 @@ namespace GIF.Client.Utility
         /// Only these extensions go through the video-cut view; every other picked file is imported
         /// as a still image or a GIF.
         /// </summary>
-        private static string[] VideoTypes = new string[] { ".avi", ".mkv", ".mp4", ".webm" };
+        private static string[] VideoTypes = new string[] { ".avi", ".mkv", ".mp4", ".wmv", ".webm" };
         /// <summary>
         /// Dialog filter in "description|patterns" form, with the patterns separated by semicolons.
         /// </summary>
@@ -277,9 +277,9 @@ namespace GIF.Client.Utility
                     list.AddRange(list2);
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                throw new InvalidOperationException("No frames could be taken from " + source, ex);
             }
 
             return list;
@@ -447,13 +447,18 @@ namespace GIF.Client.Utility
 
             Application.Current.Dispatcher.Invoke(() =>
             {
-                // The list is rebuilt from the rendered files. Ids restart at 1, edited
-                // CurrentDelay values are not carried over, and each frame after the first takes
-                // the largest delay already in the list.
+                // The list is rebuilt from the rendered files. Ids restart at 1, and each rebuilt
+                // frame keeps its own Delay and edited CurrentDelay; a file that fails adds none.
                 App.Locator.Bottom.FrameInfoModels.Clear();
                 foreach (var frameInfo in frameInfos)
                 {
+                    int count = App.Locator.Bottom.FrameInfoModels.Count;
                     AddFile(frameInfo.Path);
+                    if (App.Locator.Bottom.FrameInfoModels.Count > count)
+                    {
+                        App.Locator.Bottom.FrameInfoModels[count].Delay = frameInfo.Delay;
+                        App.Locator.Bottom.FrameInfoModels[count].CurrentDelay = ((FrameInfoModel)frameInfo).CurrentDelay;
+                    }
                 }
             });
         }

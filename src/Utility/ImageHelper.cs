@@ -48,10 +48,11 @@ namespace GIF.Client.Utility
         /// </summary>
         public static bool GetReducedImage(string path, string targetFilePath, int Width = 80, int Height = 65)
         {
+            System.Drawing.Image _ResourceImage = null;
+            Image _Image = null;
             try
             {
-                System.Drawing.Image _ResourceImage = System.Drawing.Image.FromFile(path);
-                Image _Image;
+                _ResourceImage = System.Drawing.Image.FromFile(path);
                 Image.GetThumbnailImageAbort imageCallBack = new Image.GetThumbnailImageAbort(ThumbnailCallback);
                 _Image = _ResourceImage.GetThumbnailImage(Width, Height, imageCallBack, new IntPtr());
                 _Image.Save(targetFilePath, System.Drawing.Imaging.ImageFormat.Jpeg);
@@ -62,6 +63,9 @@ namespace GIF.Client.Utility
             }
             catch (System.Exception)
             {
+                // Disposing also frees the lock on the source file.
+                _Image?.Dispose();
+                _ResourceImage?.Dispose();
                 return false;
             }
         }
@@ -98,9 +102,9 @@ namespace GIF.Client.Utility
         /// <returns></returns>
         public bool GetReducedImage(double Percent, string targetFilePath)
         {
+            Image _Image = null;
             try
             {
-                Image _Image;
                 Image.GetThumbnailImageAbort imageCallBack = new Image.GetThumbnailImageAbort(ThumbnailCallback);
                 ImageWidth = Convert.ToInt32(ResourceImage.Width * Percent);
                 ImageHeight = Convert.ToInt32(ResourceImage.Height * Percent);
@@ -113,6 +117,7 @@ namespace GIF.Client.Utility
             }
             catch (System.Exception)
             {
+                _Image?.Dispose();
                 return false;
             }
         }

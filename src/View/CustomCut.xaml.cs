@@ -25,6 +25,11 @@ namespace GIF.Client.View
 
         private Unosquare.FFME.MediaElement mediaElement;
 
+        /// <summary>
+        /// Set while a handler puts a slider back, so that change is not checked again.
+        /// </summary>
+        private bool restoring;
+
         public CustomCut()
         {
             InitializeComponent();
@@ -116,13 +121,15 @@ namespace GIF.Client.View
 
         private void SliderLeft_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            if (!AppleValuesChanges())
+            if (!restoring && !AppleValuesChanges())
             {
                 if (thumbLeft != null)
                 {
                     thumbLeft.CancelDrag();
                 }
+                restoring = true;
                 SliderLeft.Value = e.OldValue;
+                restoring = false;
             }
 
             // The slider values are seconds and are shown as hh:mm:ss.
@@ -131,13 +138,15 @@ namespace GIF.Client.View
 
         private void SliderRight_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            if (!AppleValuesChanges())
+            if (!restoring && !AppleValuesChanges())
             {
                 if (thumbRight != null)
                 {
                     thumbRight.CancelDrag();
                 }
+                restoring = true;
                 SliderRight.Value = e.OldValue;
+                restoring = false;
             }
 
             endText.Text = TimeSpan.FromSeconds(SliderRight.Value).ToString(@"hh\:mm\:ss");

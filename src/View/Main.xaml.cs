@@ -45,8 +45,12 @@ namespace GIF.Client.View
         private void Main_Loaded(object sender, RoutedEventArgs e)
         {
             //添加鼠标移动事件
+            // Loaded fires again each time the view is shown, so the handlers are removed first.
+            grid.MouseLeftButtonDown -= LayoutRoot_MouseLeftButtonDown;
             grid.MouseLeftButtonDown += LayoutRoot_MouseLeftButtonDown;
+            grid.MouseMove -= LayoutRoot_MouseMove;
             grid.MouseMove += LayoutRoot_MouseMove;
+            grid.MouseLeftButtonUp -= LayoutRoot_MouseUp;
             grid.MouseLeftButtonUp += LayoutRoot_MouseUp;
         }
 

@@ -161,6 +161,7 @@ namespace GIF.Client.ViewModel
             // A fresh token per Play; Stop only cancels it, and the tick handler checks it before
             // re-arming.
             tokenSource = new CancellationTokenSource();
+            dispatcherTimer.Tick -= DispatcherTimer_Tick;
             dispatcherTimer.Tick += DispatcherTimer_Tick;
             dispatcherTimer.Interval = TimeSpan.FromMilliseconds(CurrentFrameInfoModel.CurrentDelay);
             dispatcherTimer.Start();
@@ -171,7 +172,8 @@ namespace GIF.Client.ViewModel
 
         /// <summary>
         /// Advances one frame per tick. The handler unsubscribes itself first and subscribes again
-        /// only when playback goes on, so repeated Play calls do not stack handlers.
+        /// only when playback goes on, and Play removes it before adding it, so repeated Play calls
+        /// do not stack handlers.
         /// </summary>
         private void DispatcherTimer_Tick(object sender, EventArgs e)
         {
@@ -206,9 +208,9 @@ namespace GIF.Client.ViewModel
                 }
 
                 dispatcherTimer.Tick += DispatcherTimer_Tick;
-                // The delay is read before the queued selection change has run, so it belongs to
-                // the frame still shown, not the one about to show.
-                dispatcherTimer.Interval = TimeSpan.FromMilliseconds(CurrentFrameInfoModel.CurrentDelay);
+                // The queued selection change has not run yet, so the delay is read from the frame
+                // about to show: the next by Id, or the first after the last.
+                dispatcherTimer.Interval = TimeSpan.FromMilliseconds(FrameInfoModels[CurrentFrameInfoModel.Id % FrameInfoModels.Count].CurrentDelay);
                 dispatcherTimer.Start();
             }
             catch (Exception )
@@ -377,6 +379,8 @@ namespace GIF.Client.ViewModel
             g.DrawImage(Img, X, Y, rectangle, GraphicsUnit.Pixel);
             Img.Dispose();  
             g.Dispose();  
+            bmp.Dispose();
+            brush.Dispose();
             GC.Collect();
             return bitmap;
         }
@@ -422,6 +426,7 @@ namespace GIF.Client.ViewModel
                                 string directory = GifHelper.ReduceImagePath;
                                 string pngPath = Path.Combine(directory, Guid.NewGuid().ToString() + ".png");
                                 bitmap.Save(pngPath, ImageFormat.Png);
+                                bitmap.Dispose();
                                 frameInfoModel.Path = pngPath;
                             }
                         }
@@ -451,12 +456,13 @@ namespace GIF.Client.ViewModel
                         // dialog follows after a further wait.
                         Task.Run(()=> {
                             Thread.Sleep(2000);
-                            Application.Current.Dispatcher.Invoke(new Action(()=> 
+                            Application.Current.Dispatcher.Invoke(new Action(async ()=> 
                             {
                                 App.Locator.Main.ShowRemind = false;
                                 if (Properties.Settings.Default.IsFristTime)
                                 {
-                                    Thread.Sleep(3000);
+                                    // Waits without blocking the window.
+                                    await Task.Delay(3000);
                                     var evaluationDialog = new GoEvalutionDialog();
                                     Application.Current.MainWindow.Topmost = true;
                                     evaluationDialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
@@ -472,7 +478,7 @@ namespace GIF.Client.ViewModel
                            
                         });
                         
-                    });
+                    }).ContinueWith(task => Application.Current.Dispatcher.Invoke(() => App.Locator.Center.Waiting = false), TaskContinuationOptions.OnlyOnFaulted);
                     
                 });
             }

@@ -45,9 +45,8 @@ namespace GIF.Client.ViewModel
             {
                 return new RelayCommand(() =>
                 {
-                    // Reducing stops at 6, so the width cannot go below 6 by this command, though
-                    // it starts at 2 and can be raised without bound.
-                    if (FontSize>6)
+                    // Reducing stops at the starting width of 2; it can be raised without bound.
+                    if (FontSize>2)
                     {
                         FontSize -= 1;
                     }
@@ -74,7 +73,7 @@ namespace GIF.Client.ViewModel
                             App.Locator.Center.Waiting = false;
                             App.Locator.Center.CanEnabledSpeedRate();
                         }));
-                    });
+                    }).ContinueWith(task => Application.Current.Dispatcher.Invoke(() => App.Locator.Center.Waiting = false), TaskContinuationOptions.OnlyOnFaulted);
                 });
             }
         }

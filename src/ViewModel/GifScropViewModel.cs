@@ -228,7 +228,13 @@ namespace GIF.Client.ViewModel {
             // through the dispatcher.
             Task.Run(() => {
 
-                Crop(rect);
+                try {
+                    Crop(rect);
+                }
+                catch (Exception) {
+                    // A frame that cannot be read or written ends the crop with the box removed.
+                    CloseScrop();
+                }
 
                 Application.Current.Dispatcher.Invoke(() => {
                     // 将裁剪器置空

@@ -240,7 +240,7 @@ namespace GIF.Client.ViewModel
                             App.Locator.Center.Waiting = false;
                             App.Locator.Center.CanEnabledSpeedRate();
                         });
-                    }));
+                    })).ContinueWith(task => Application.Current.Dispatcher.Invoke(() => App.Locator.Center.Waiting = false), TaskContinuationOptions.OnlyOnFaulted);
                 });
             }
         }

@@ -121,9 +121,9 @@ namespace GIF.Client.ViewModel
             string currentLang = LanguageHelper.GetLanguage(LanguageHelper.Getlanguage);
             TitleModel = ProductService.GetTitleModel(currentLang);
             List<string> langs = new List<string> { "zh-CN", "ja-JP", "ko-KR", "ru-RU", "fr-FR", "de-DE", "th-TH", "vi-VN", "es-ES", "pt-PT", "en-US" };
-            // Maps the app's language to a full culture name by prefix; with no match the result
-            // is null, and each product then falls back to its "en-US" entry.
-            currentLang = langs.Find(item => item.StartsWith(currentLang));
+            // Maps the app's language to a full culture name by prefix; with no match each product
+            // falls back to its "en-US" entry.
+            currentLang = langs.Find(item => item.StartsWith(currentLang)) ?? "en-US";
             var tmps = new List<Product>();
             foreach (var item in productModels)
             {

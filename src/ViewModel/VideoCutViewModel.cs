@@ -233,7 +233,18 @@ namespace GIF.Client.ViewModel
                             AutoReset?.Set();
                             App.Locator.Center.Waiting = false;
                         });
-                    });
+                    }).ContinueWith(task => Application.Current.Dispatcher.Invoke(() =>
+                    {
+                        // A failed cut or import warns as a video that cannot be opened does, then
+                        // lets the waiting import go on.
+                        new View.CustomDialog(LanguageHelper.GetValue("ValideFile"), LanguageHelper.GetValue("ValideFileRemind"), false)
+                        {
+                            WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                            Owner = Application.Current.MainWindow
+                        }.ShowDialog();
+                        AutoReset?.Set();
+                        App.Locator.Center.Waiting = false;
+                    }), TaskContinuationOptions.OnlyOnFaulted);
                 });
             }
         }

@@ -118,6 +118,11 @@ namespace GIF.Tests
             Assert.InRange(light[0], 40, 80);
             Assert.Equal(light.OrderBy(l => l), light);
             Assert.Equal(light.Count, light.Distinct().Count());
+
+            // A cut or an import that ffmpeg cannot make throws, so no missing file or empty list passes as success.
+            var missing = Path.Combine(dir, "missing.mp4");
+            Assert.Throws<InvalidOperationException>(() => CmdVideoCutHelper.RunVideoCut(missing, TimeSpan.Zero, TimeSpan.FromSeconds(1), dir, ref cut));
+            Assert.Throws<InvalidOperationException>(() => GifHelper.ImportFromVideo(missing, Path.Combine(dir, "none")));
         }
 
         [Fact]

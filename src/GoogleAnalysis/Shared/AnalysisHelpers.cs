@@ -93,8 +93,8 @@ namespace GoogleAnalysis.Shared
                 try
                 {
                     var result = "";
-                    var computerClass = new ManagementClass("Win32_NetworkAdapterConfiguration");
-                    var managementObjectCollection = computerClass.GetInstances();
+                    using var computerClass = new ManagementClass("Win32_NetworkAdapterConfiguration");
+                    using var managementObjectCollection = computerClass.GetInstances();
                     foreach (var managementObject in managementObjectCollection)
                     {
                         // Only the first adapter with IPEnabled set is used; if none qualifies,
@@ -125,8 +125,8 @@ namespace GoogleAnalysis.Shared
             try
             {
                 var item = WindowsAPIType.Win32_OperatingSystem;
-                var computerClass = new ManagementClass(item.ToString());
-                var managementObjectCollection = computerClass.GetInstances();
+                using var computerClass = new ManagementClass(item.ToString());
+                using var managementObjectCollection = computerClass.GetInstances();
                 // If several instances come back, the last one wins. Caption and OSArchitecture
                 // are joined with no separator, e.g. "A" and "64-bit" give "A64-bit". With no
                 // instance the result is empty, not "未知".
@@ -154,8 +154,8 @@ namespace GoogleAnalysis.Shared
             {
                 var rows = new Dictionary<string, string>();
                 var item = WindowsAPIType.Win32_ComputerSystemProduct;
-                var computerClass = new ManagementClass(item.ToString());
-                var managementObjectCollection = computerClass.GetInstances();
+                using var computerClass = new ManagementClass(item.ToString());
+                using var managementObjectCollection = computerClass.GetInstances();
                 foreach (var managementBaseObject in managementObjectCollection)
                 {
                     var managementObject = (ManagementObject)managementBaseObject;
