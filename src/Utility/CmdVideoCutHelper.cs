@@ -64,7 +64,7 @@ namespace GIF.Client.Utility
                 p.StartInfo.RedirectStandardError = true;           //重定向错误输出                
                 // ffmpeg writes its progress to stderr; draining it asynchronously keeps a full
                 // pipe from stalling the process.
-                p.ErrorDataReceived += new DataReceivedEventHandler(VideoFormaOutputDataReceived);
+                p.ErrorDataReceived += new DataReceivedEventHandler(VideoFormatOutputDataReceived);
                 p.StartInfo.UseShellExecute = false;
                 p.Start();
                 p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
@@ -91,7 +91,7 @@ namespace GIF.Client.Utility
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private static void VideoFormaOutputDataReceived(object sender, DataReceivedEventArgs e)
+        private static void VideoFormatOutputDataReceived(object sender, DataReceivedEventArgs e)
         {
             // Lines are read only to drain the pipe and are discarded.
             if (e != null && e.Data != null)

@@ -118,10 +118,10 @@ namespace GIF.Client.Utility
                     // New frames all take the largest delay already in the list. For example,
                     // delays 50, 100 and 80 give every new frame 100. An empty list keeps the
                     // imported delays.
-                    int lastDelay = App.Locator.Bottom.FrameInfoModels.OrderByDescending(f => f.Delay).ToList()[0].Delay;
+                    int maxDelay = App.Locator.Bottom.FrameInfoModels.OrderByDescending(f => f.Delay).ToList()[0].Delay;
                     foreach (var frameInfo in frameInfos)
                     {
-                        frameInfo.Delay = lastDelay;
+                        frameInfo.Delay = maxDelay;
                     }
                 }
 

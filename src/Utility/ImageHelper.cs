@@ -32,10 +32,10 @@ namespace GIF.Client.Utility
             // Any failure, including a null ResourceImage, returns null.
             try
             {
-                Image _Image;
+                Image thumbnail;
                 Image.GetThumbnailImageAbort imageCallBack = new Image.GetThumbnailImageAbort(ThumbnailCallback);
-                _Image = ResourceImage.GetThumbnailImage(Width, Height, imageCallBack, new IntPtr());
-                return _Image;
+                thumbnail = ResourceImage.GetThumbnailImage(Width, Height, imageCallBack, new IntPtr());
+                return thumbnail;
             }
             catch (System.Exception)
             {
@@ -48,24 +48,24 @@ namespace GIF.Client.Utility
         /// </summary>
         public static bool GetReducedImage(string path, string targetFilePath, int Width = 80, int Height = 65)
         {
-            System.Drawing.Image _ResourceImage = null;
-            Image _Image = null;
+            System.Drawing.Image sourceImage = null;
+            Image thumbnail = null;
             try
             {
-                _ResourceImage = System.Drawing.Image.FromFile(path);
+                sourceImage = System.Drawing.Image.FromFile(path);
                 Image.GetThumbnailImageAbort imageCallBack = new Image.GetThumbnailImageAbort(ThumbnailCallback);
-                _Image = _ResourceImage.GetThumbnailImage(Width, Height, imageCallBack, new IntPtr());
-                _Image.Save(targetFilePath, System.Drawing.Imaging.ImageFormat.Jpeg);
+                thumbnail = sourceImage.GetThumbnailImage(Width, Height, imageCallBack, new IntPtr());
+                thumbnail.Save(targetFilePath, System.Drawing.Imaging.ImageFormat.Jpeg);
 
-                _Image.Dispose();
-                _ResourceImage.Dispose();
+                thumbnail.Dispose();
+                sourceImage.Dispose();
                 return true;
             }
             catch (System.Exception)
             {
                 // Disposing also frees the lock on the source file.
-                _Image?.Dispose();
-                _ResourceImage?.Dispose();
+                thumbnail?.Dispose();
+                sourceImage?.Dispose();
                 return false;
             }
         }
@@ -79,14 +79,14 @@ namespace GIF.Client.Utility
         {
             try
             {
-                Image _Image;
+                Image thumbnail;
                 Image.GetThumbnailImageAbort imageCallBack = new Image.GetThumbnailImageAbort(ThumbnailCallback);
                 // Percent scales both sides: 0.5 on 800×600 gives 400×300. Convert.ToInt32 rounds
                 // halves to even.
                 ImageWidth = Convert.ToInt32(ResourceImage.Width * Percent);
                 ImageHeight = Convert.ToInt32(ResourceImage.Height * Percent);
-                _Image = ResourceImage.GetThumbnailImage(ImageWidth, ImageHeight, imageCallBack, new IntPtr());
-                return _Image;
+                thumbnail = ResourceImage.GetThumbnailImage(ImageWidth, ImageHeight, imageCallBack, new IntPtr());
+                return thumbnail;
             }
             catch (System.Exception)
             {
@@ -102,22 +102,22 @@ namespace GIF.Client.Utility
         /// <returns></returns>
         public bool GetReducedImage(double Percent, string targetFilePath)
         {
-            Image _Image = null;
+            Image thumbnail = null;
             try
             {
                 Image.GetThumbnailImageAbort imageCallBack = new Image.GetThumbnailImageAbort(ThumbnailCallback);
                 ImageWidth = Convert.ToInt32(ResourceImage.Width * Percent);
                 ImageHeight = Convert.ToInt32(ResourceImage.Height * Percent);
-                _Image = ResourceImage.GetThumbnailImage(ImageWidth, ImageHeight, imageCallBack, new IntPtr());
+                thumbnail = ResourceImage.GetThumbnailImage(ImageWidth, ImageHeight, imageCallBack, new IntPtr());
                 // Only the thumbnail is disposed here; ResourceImage stays with the caller.
-                _Image.Save(targetFilePath, System.Drawing.Imaging.ImageFormat.Jpeg);
+                thumbnail.Save(targetFilePath, System.Drawing.Imaging.ImageFormat.Jpeg);
 
-                _Image.Dispose();
+                thumbnail.Dispose();
                 return true;
             }
             catch (System.Exception)
             {
-                _Image?.Dispose();
+                thumbnail?.Dispose();
                 return false;
             }
         }

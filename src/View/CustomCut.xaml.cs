@@ -44,7 +44,7 @@ namespace GIF.Client.View
         /// </summary>
         private void CustomCut_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            AppleValuesChanges();
+            ApplyValuesChanges();
         }
 
         private void CustomCut_Loaded(object sender, RoutedEventArgs e)
@@ -73,10 +73,10 @@ namespace GIF.Client.View
         private void Media_MediaOpened(object sender, MediaOpenedEventArgs e)
         {
             Maximum = mediaElement.NaturalDuration.Value.TotalSeconds;
-            AppleValuesChanges();
+            ApplyValuesChanges();
         }
 
-        private bool AppleValuesChanges()
+        private bool ApplyValuesChanges()
         {
             // A zero Maximum guards the divisions below. While it is zero, nothing is laid out and
             // the slider handlers restore the previous value.
@@ -121,7 +121,7 @@ namespace GIF.Client.View
 
         private void SliderLeft_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            if (!restoring && !AppleValuesChanges())
+            if (!restoring && !ApplyValuesChanges())
             {
                 if (thumbLeft != null)
                 {
@@ -138,7 +138,7 @@ namespace GIF.Client.View
 
         private void SliderRight_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            if (!restoring && !AppleValuesChanges())
+            if (!restoring && !ApplyValuesChanges())
             {
                 if (thumbRight != null)
                 {

@@ -163,9 +163,9 @@ namespace GIF.Client.View
                 for (int i = 0; i < fileNames.Length; i++)
                 {
                     string filePath = fileNames.GetValue(i).ToString();
-                    FileInfo fInfor = new FileInfo(filePath);
+                    FileInfo fileInfo = new FileInfo(filePath);
                     //是文件夹
-                    if ((fInfor.Attributes & FileAttributes.Directory) == FileAttributes.Directory)
+                    if ((fileInfo.Attributes & FileAttributes.Directory) == FileAttributes.Directory)
                     {
                     }
                     else
@@ -174,7 +174,7 @@ namespace GIF.Client.View
                         // is not fixed.
                         Task.Run(() =>
                         {
-                            GifHelper.AddFile(fInfor.FullName);
+                            GifHelper.AddFile(fileInfo.FullName);
                         });
                     }
 

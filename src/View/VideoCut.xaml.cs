@@ -112,7 +112,7 @@ namespace GIF.Client.View
         }
 
 
-        private void MediaFragmentPicker_PrevieswMouseDown(object sender, MouseButtonEventArgs e)
+        private void MediaFragmentPicker_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
         }
 
@@ -143,10 +143,10 @@ namespace GIF.Client.View
             PlayCustomSlider.ClipSlider();
             if (PlayCustomSlider.ActualThumb != null)
             {
-                PlayCustomSlider.ActualThumb.PreviewMouseDown -= ActualThum_PreviewMouseDown;
-                PlayCustomSlider.ActualThumb.PreviewMouseDown += ActualThum_PreviewMouseDown;
-                PlayCustomSlider.ActualThumb.PreviewMouseUp -= ActualThum_PreviewMouseUp;
-                PlayCustomSlider.ActualThumb.PreviewMouseUp += ActualThum_PreviewMouseUp;
+                PlayCustomSlider.ActualThumb.PreviewMouseDown -= ActualThumb_PreviewMouseDown;
+                PlayCustomSlider.ActualThumb.PreviewMouseDown += ActualThumb_PreviewMouseDown;
+                PlayCustomSlider.ActualThumb.PreviewMouseUp -= ActualThumb_PreviewMouseUp;
+                PlayCustomSlider.ActualThumb.PreviewMouseUp += ActualThumb_PreviewMouseUp;
                 PlayCustomSlider.ActualThumb.MouseMove -= ActualThumb_MouseMove;
                 PlayCustomSlider.ActualThumb.MouseMove += ActualThumb_MouseMove;
 
@@ -157,7 +157,7 @@ namespace GIF.Client.View
         {
         }
 
-        private async void ActualThum_PreviewMouseUp(object sender, MouseButtonEventArgs e)
+        private async void ActualThumb_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
             // Playback resumes only if the media was playing when the drag began, seeking to the
             // slider position in seconds.
@@ -178,7 +178,7 @@ namespace GIF.Client.View
         /// <summary>
         /// Records the playback state and pauses while the thumb is dragged.
         /// </summary>
-        private async void ActualThum_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        private async void ActualThumb_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             isCursorMove = true;
             watch?.Start();

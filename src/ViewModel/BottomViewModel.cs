@@ -414,15 +414,15 @@ namespace GIF.Client.ViewModel
                         var maxWidth = FrameInfoModels.OrderByDescending(f => f.OriginWidth).ToArray()[0];
                         var maxHeight = FrameInfoModels.OrderByDescending(f => f.OriginHeight).ToArray()[0];
                         double widthResult = maxWidth.OriginWidth;
-                        double heighthResult = maxHeight.OriginHeight;
+                        double heightResult = maxHeight.OriginHeight;
                         foreach (var frameInfoModel in FrameInfoModels)
                         {
                             // Only frames that differ from the largest size are padded; frames
                             // already at that size are combined as they are.
-                            if (frameInfoModel.OriginWidth != widthResult || frameInfoModel.OriginHeight != heighthResult)
+                            if (frameInfoModel.OriginWidth != widthResult || frameInfoModel.OriginHeight != heightResult)
                             {
                                 var bmp = System.Drawing.Image.FromFile(frameInfoModel.Path);
-                                var bitmap = WhiteUp(bmp, widthResult, heighthResult);
+                                var bitmap = WhiteUp(bmp, widthResult, heightResult);
                                 string directory = GifHelper.ReduceImagePath;
                                 string pngPath = Path.Combine(directory, Guid.NewGuid().ToString() + ".png");
                                 bitmap.Save(pngPath, ImageFormat.Png);

@@ -200,12 +200,12 @@ namespace GIF.Client.ViewModel {
 
             var rect = new System.Windows.Int32Rect();
 
-            var rectt = customDrag.GetRect;
+            var dragRect = customDrag.GetRect;
             var ratioW = App.Locator.Bottom.CurrentFrameInfoModel.OriginWidth / canvas.Width;
             var ratioH = App.Locator.Bottom.CurrentFrameInfoModel.OriginHeight / canvas.Height;
 
             // 表示调整过
-            if (rectt.Size != new Size(0, 0)) {
+            if (dragRect.Size != new Size(0, 0)) {
                 // X and Y are rounded before scaling. The width is rounded after scaling.
                 rect = new Int32Rect(
                     (int)(Math.Round(customDrag.GetRect.X, MidpointRounding.AwayFromZero) * ratioW),
@@ -270,12 +270,11 @@ namespace GIF.Client.ViewModel {
                 crop.Frames.Add(BitmapFrame.Create(
                         GIF.Core.Util.ImageMethods.CropFrom(model.Path, rc)));
 
-                var p = model.Path;
-                var img = new FileInfo(p);
+                var file = new FileInfo(model.Path);
                 // A new GUID name means the written file never replaces a source frame file.
-                var cropP = Path.Combine(GifHelper.EncoderImagePath, Guid.NewGuid().ToString() + img.Extension);
-                paths.Add(cropP);
-                using (var stream = File.Create(cropP)) {
+                var cropPath = Path.Combine(GifHelper.EncoderImagePath, Guid.NewGuid().ToString() + file.Extension);
+                paths.Add(cropPath);
+                using (var stream = File.Create(cropPath)) {
                     crop.Save(stream);
                 }
             }
@@ -287,8 +286,8 @@ namespace GIF.Client.ViewModel {
             });
             // The box is removed before the new files are added back as frames.
             CloseScrop();
-            foreach (var model in paths) {
-                GifHelper.AddFile(model);
+            foreach (var path in paths) {
+                GifHelper.AddFile(path);
             }
         }
 
