@@ -75,10 +75,10 @@ namespace GIF.Client
                             // The message box and Shutdown must run on the UI thread, hence the
                             // dispatcher hop.
                             MessageBox.Show(this.MainWindow,
-                                $"{$"Unable to Load FFmpeg Libraries from path:\r\n" +
+                                $"Unable to Load FFmpeg Libraries from path:\r\n" +
                                         $"    {Unosquare.FFME.Library.FFmpegDirectory}\r\n" +
                                         $"Make sure the above folder contains FFmpeg shared binaries (dll files) for the applicantion's architecture ({(Environment.Is64BitProcess ? "64-bit" : "32-bit")})\r\n" +
-                                        $"TIP: You can download builds from https://ffmpeg.zeranoe.com/builds/\r\n{ex.GetType().Name}: {ex.Message}"}\r\n\r\nApplication will exit.",
+                                        $"TIP: You can download builds from https://ffmpeg.zeranoe.com/builds/\r\n{ex.GetType().Name}: {ex.Message}\r\n\r\nApplication will exit.",
                                 "FFmpeg Error", MessageBoxButton.OK, MessageBoxImage.Error);
 
                             Application.Current?.Shutdown();
@@ -95,13 +95,6 @@ namespace GIF.Client
             main.Show();
             // Close_Click reads Application.Current.MainWindow and expects it to be this window.
             Application.Current.MainWindow = main;
-
-            try
-            {
-            }
-            catch
-            {
-            }
         }
         private void StartUp()
         {

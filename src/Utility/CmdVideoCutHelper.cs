@@ -52,7 +52,6 @@ namespace GIF.Client.Utility
             {
                 Process p = new Process();
                 p.StartInfo.FileName = ffmpegfile;
-                p.StartInfo.UseShellExecute = false;
 
                 p.StartInfo.Arguments = param;
 
@@ -64,8 +63,7 @@ namespace GIF.Client.Utility
                 p.StartInfo.RedirectStandardError = true;           //重定向错误输出                
                 // ffmpeg writes its progress to stderr; draining it asynchronously keeps a full
                 // pipe from stalling the process.
-                p.ErrorDataReceived += new DataReceivedEventHandler(VideoFormatOutputDataReceived);
-                p.StartInfo.UseShellExecute = false;
+                p.ErrorDataReceived += VideoFormatOutputDataReceived;
                 p.Start();
                 p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 p.BeginErrorReadLine();

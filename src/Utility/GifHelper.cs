@@ -261,11 +261,9 @@ namespace GIF.Client.Utility
         public static List<FrameInfo> ImportFromVideo(string source, string folder)
         {
             List<FrameInfo> list = new List<FrameInfo>();
-            DirectoryInfo dir;
-            List<FrameInfo> list2;
             try
             {
-                dir = new DirectoryInfo(folder);
+                var dir = new DirectoryInfo(folder);
                 if (!dir.Exists) dir.Create();
 
                 ImportFileExtension.ImportFromVideo(source, folder);
@@ -273,8 +271,7 @@ namespace GIF.Client.Utility
                 //排序
                 foreach (var file in dir.GetFiles().OrderBy(f => f.CreationTime))
                 {
-                    list2 = InsertInternal(file.FullName, ref currentDpi, ref warn);
-                    list.AddRange(list2);
+                    list.AddRange(InsertInternal(file.FullName, ref currentDpi, ref warn));
                 }
             }
             catch (Exception ex)
@@ -390,18 +387,16 @@ namespace GIF.Client.Utility
                 var fileInfo = new FileInfo(oldPath);
                 var newPath = System.IO.Path.Combine(EncoderImagePath, Guid.NewGuid().ToString() + fileInfo.Extension);
                 File.Copy(oldPath, newPath, true);
-                // This is the same model object, so model.Path now points at the copy. The source
+                // The list holds the model itself, so model.Path now points at the copy. The source
                 // file is never written, only the copy below.
-                var frameInfo = model;
-                frameInfo.Path = newPath;
-                frameInfos.Add(frameInfo);
+                model.Path = newPath;
+                frameInfos.Add(model);
             }
 
             foreach (var frame in frameInfos)
             {
                 //图片
-                var frameImagePath = frame.Path;
-                var bitmap = ImageMethods.SourceFrom(frameImagePath);
+                var bitmap = ImageMethods.SourceFrom(frame.Path);
 
                 DrawingVisual drawingVisual = new DrawingVisual();
                 double rateWidth = 0;
@@ -505,9 +500,7 @@ namespace GIF.Client.Utility
             using (var context = drawingvisual.RenderOpen())
             {
                 //使用VisualBrush可完整截图 原因：元素可能在ScrollViewer中系统默认只截取ScrollViewer的可视区大小，需设置VisualBrush的值为false才可以获得完整
-                var vb = new VisualBrush(source) { AutoLayoutContent = false, Stretch = Stretch.Fill };
-                VisualBrush fill = vb;
-                fill = vb;
+                var fill = new VisualBrush(source) { AutoLayoutContent = false, Stretch = Stretch.Fill };
 
                 // Caps the drawn area at size divided by sc and moves a negative origin to 0.
                 var sc = TreeVisualHelper.Scale(source);

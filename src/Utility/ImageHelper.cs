@@ -32,10 +32,8 @@ namespace GIF.Client.Utility
             // Any failure, including a null ResourceImage, returns null.
             try
             {
-                Image thumbnail;
                 Image.GetThumbnailImageAbort imageCallBack = new Image.GetThumbnailImageAbort(ThumbnailCallback);
-                thumbnail = ResourceImage.GetThumbnailImage(Width, Height, imageCallBack, new IntPtr());
-                return thumbnail;
+                return ResourceImage.GetThumbnailImage(Width, Height, imageCallBack, new IntPtr());
             }
             catch (System.Exception)
             {
@@ -79,14 +77,12 @@ namespace GIF.Client.Utility
         {
             try
             {
-                Image thumbnail;
                 Image.GetThumbnailImageAbort imageCallBack = new Image.GetThumbnailImageAbort(ThumbnailCallback);
                 // Percent scales both sides: 0.5 on 800×600 gives 400×300. Convert.ToInt32 rounds
                 // halves to even.
                 ImageWidth = Convert.ToInt32(ResourceImage.Width * Percent);
                 ImageHeight = Convert.ToInt32(ResourceImage.Height * Percent);
-                thumbnail = ResourceImage.GetThumbnailImage(ImageWidth, ImageHeight, imageCallBack, new IntPtr());
-                return thumbnail;
+                return ResourceImage.GetThumbnailImage(ImageWidth, ImageHeight, imageCallBack, new IntPtr());
             }
             catch (System.Exception)
             {

@@ -221,7 +221,6 @@ namespace GIF.Client.View
             if (e.LeftButton == MouseButtonState.Pressed)
             {
                 Point pos = e.GetPosition(listFrameInfo);
-                Point currentPoin = e.GetPosition(listFrameInfo.SelectedItem as ListBoxItem);
                 HitTestResult result = VisualTreeHelper.HitTest(listFrameInfo, pos);
                 if (result == null)
                 {
@@ -229,14 +228,14 @@ namespace GIF.Client.View
                 }
 
                 // 查找鼠标按下时所在位置的节点 (返回 null 则说明节点树中没有对应的数据)
-                object node = TreeVisualHelper.FindVisualParent<ListBoxItem>(result.VisualHit);
-                if (node == null || ((ListBoxItem)node).Content != listFrameInfo.SelectedItem)
+                ListBoxItem node = TreeVisualHelper.FindVisualParent<ListBoxItem>(result.VisualHit);
+                if (node == null || node.Content != listFrameInfo.SelectedItem)
                 {
                     return;
                 }
                 // The payload is the item's content, which Drop reads back by the FrameInfoModel
                 // type.
-                DataObject data = new DataObject(((ListBoxItem)node).Content);
+                DataObject data = new DataObject(node.Content);
                 DragDrop.DoDragDrop(listFrameInfo, data, DragDropEffects.Move);
             }
         }

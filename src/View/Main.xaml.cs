@@ -158,7 +158,7 @@ namespace GIF.Client.View
             {
                 // FileDrop data holds an array of path strings. Folders are skipped, and any
                 // failure is swallowed by the empty catch.
-                Array fileNames = (Array)(e).Data.GetData(System.Windows.DataFormats.FileDrop);
+                Array fileNames = (Array)e.Data.GetData(System.Windows.DataFormats.FileDrop);
 
                 for (int i = 0; i < fileNames.Length; i++)
                 {

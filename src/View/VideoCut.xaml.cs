@@ -40,11 +40,11 @@ namespace GIF.Client.View
             media.Name = "Media";
 
             media.LoadedBehavior = Unosquare.FFME.Common.MediaPlaybackState.Play;
-            media.MediaFailed += new EventHandler<MediaFailedEventArgs>(this.Media_MediaFailed);
+            media.MediaFailed += Media_MediaFailed;
             // State and position changes are handled by the Video view model, not by this view.
-            media.MediaStateChanged += new EventHandler<MediaStateChangedEventArgs>(App.Locator.Video.Media_MediaStateChanged);
-            media.PositionChanged += new EventHandler<PositionChangedEventArgs>(App.Locator.Video.Media_PositionChanged);
-            media.MediaOpened += new EventHandler<MediaOpenedEventArgs>(this.Media_MediaOpened);
+            media.MediaStateChanged += App.Locator.Video.Media_MediaStateChanged;
+            media.PositionChanged += App.Locator.Video.Media_PositionChanged;
+            media.MediaOpened += Media_MediaOpened;
             App.Locator.Video.MediaElement = media;
 
             grid.Children.Add(media);
@@ -53,7 +53,7 @@ namespace GIF.Client.View
             // wait for Open or Play to finish.
             this.Dispatcher.Invoke(async () =>
             {
-                var result = await media.Open(new Uri(sourcePath));
+                await media.Open(new Uri(sourcePath));
                 await media.Play();
 
 
@@ -164,7 +164,7 @@ namespace GIF.Client.View
             if (state == MediaPlaybackState.Play)
             {
                 var media = App.Locator.Video.MediaElement;
-               await media.Seek(TimeSpan.FromSeconds((double)PlayCustomSlider.CurrentValue));
+               await media.Seek(TimeSpan.FromSeconds(PlayCustomSlider.CurrentValue));
                 await media.Play();
             }
             isCursorMove = false;

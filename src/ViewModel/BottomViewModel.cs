@@ -360,7 +360,6 @@ namespace GIF.Client.ViewModel
             // Sizes are rounded to whole pixels before the canvas is made.
             int width = int.Parse(Math.Round(newWidth, 0).ToString());
             int height = int.Parse(Math.Round(newHeight, 0).ToString());
-            Bitmap bmp = new Bitmap(Img);
             int smallWidth = Img.Width;
             int smallHeight = Img.Height;
             int X = (width - smallWidth) / 2;
@@ -379,7 +378,6 @@ namespace GIF.Client.ViewModel
             g.DrawImage(Img, X, Y, rectangle, GraphicsUnit.Pixel);
             Img.Dispose();  
             g.Dispose();  
-            bmp.Dispose();
             brush.Dispose();
             GC.Collect();
             return bitmap;

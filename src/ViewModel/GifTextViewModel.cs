@@ -177,7 +177,7 @@ namespace GIF.Client.ViewModel
                     {
                         return;
                     }
-                    FontSize -= 1; ;
+                    FontSize -= 1;
                 });
             }
         }

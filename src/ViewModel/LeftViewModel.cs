@@ -108,7 +108,6 @@ namespace GIF.Client.ViewModel
                         App.Locator.Center.CanEnabledSpeedRate();
                         return;
                     }
-                    var v= App.Locator.Bottom.CurrentFrameInfoModel;
                     // Crop mode is switched on before Load, which builds the box and preview.
                     App.Locator.Center.AddScrop = true;
                     App.Locator.Center.NoEnabledSpeedRate();

@@ -36,7 +36,7 @@ namespace GIF.Client.View.Controls
         {
             // Closes the hosting window; if the control is not inside a window, the click does
             // nothing.
-            Window parentWindow = TreeVisualHelper.FindVisualParent<Window>(this) as Window;
+            Window parentWindow = TreeVisualHelper.FindVisualParent<Window>(this);
             if (parentWindow != null)
             {
                 parentWindow.Close();
