@@ -16,7 +16,7 @@ namespace GIF.Client
         /// <summary>
         /// Range over which the side panel widens, from the minimum width up to 1936.
         /// </summary>
-        private double width = 800;
+        private double minWidth = 800;
         private double maxWidth = 1936;
 
         public MainWindow()
@@ -36,12 +36,11 @@ namespace GIF.Client
         {
             // Enforces an 800 x 569 minimum; assigning Width or Height here raises SizeChanged
             // again.
-            if (this.ActualWidth < 800) this.Width = 800;
+            if (this.ActualWidth < minWidth) this.Width = minWidth;
             if (this.ActualHeight < 569) this.Height = 569;
             // Maps width to panel width: 800 gives 56, 1368 gives 68, 1936 gives 80. There is no
             // clamp, so wider windows exceed 80.
-            var Width = (this.ActualWidth - width) / (maxWidth - width) * 24 + 56;
-            left.Width = Width;
+            left.Width = (this.ActualWidth - minWidth) / (maxWidth - minWidth) * 24 + 56;
         }
 
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)

@@ -14,7 +14,7 @@ namespace GIF.Client.View
     /// </summary>
     public partial class Left : UserControl
     {
-        private double width = 56;
+        private double minWidth = 56;
         private double maxWidth = 80;
         public Left()
         {
@@ -26,8 +26,8 @@ namespace GIF.Client.View
         {
             // Scale factor: at or below 56 wide it stays 1; above that it grows with the width,
             // e.g. 80 gives 80/56 ≈ 1.43, turning 32 into about 45.7.
-            var maxChangewidth = this.ActualWidth > width ? (this.ActualWidth - width) / (maxWidth - width) * 24 + width : width;
-            var proportion = (maxChangewidth / width);
+            var maxChangewidth = this.ActualWidth > minWidth ? (this.ActualWidth - minWidth) / (maxWidth - minWidth) * 24 + minWidth : minWidth;
+            var proportion = (maxChangewidth / minWidth);
             // Button and icon sizes share one factor, so icons keep their ratio to the button.
             btnAdd.Width = 32 * proportion;
             btnAdd.Height = 32 * proportion;
